@@ -45,13 +45,7 @@ namespace CopyFile.Tests
             start.Environment["MONO_IOMAP"] = "all";
             start.Environment["MONO_PATH"] = Program;
             start.Environment["XDG_CONFIG_HOME"] = Roaming;
-            using Process process = Process.Start(start)!;
-            string error = process.StandardError.ReadToEnd() + process.StandardOutput.ReadToEnd();
-            process.WaitForExit();
-            if (process.ExitCode != 0)
-            {
-                throw new InvalidOperationException("CopyFile.exe exited with " + process.ExitCode + ": " + error);
-            }
+            Execute(start, "CopyFile.exe");
         }
 
         public void Dispose()
@@ -72,14 +66,20 @@ namespace CopyFile.Tests
             {
                 start.ArgumentList.Add(argument);
             }
+            Execute(start, "Building CopyFile");
+            return output;
+        }
+
+        private static void Execute(ProcessStartInfo start, string what)
+        {
             using Process process = Process.Start(start)!;
-            string log = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
+            System.Threading.Tasks.Task<string> error = process.StandardError.ReadToEndAsync();
+            string log = process.StandardOutput.ReadToEnd() + error.Result;
             process.WaitForExit();
             if (process.ExitCode != 0)
             {
-                throw new InvalidOperationException("Building CopyFile failed: " + log);
+                throw new InvalidOperationException(what + " exited with " + process.ExitCode + ": " + log);
             }
-            return output;
         }
     }
 }
