@@ -189,21 +189,21 @@ namespace CopyFile
                         // command name appears both in CommandName and as the last segment of its
                         // CommandId.
                         xeMindtoyChildOne.SetAttribute("Shortcuts", "QQ");
-                        xeMindtoyChildOne.SetAttribute("Paths", "毕马汇族助手&gt;毕马汇BIM构件库");
+                        xeMindtoyChildOne.SetAttribute("Paths", "毕马汇族助手>毕马汇BIM构件库");
                         #endregion
                         #region 我的收藏快捷键
                         XmlElement xeShortcutItem = xmldoc.CreateElement("ShortcutItem");
                         xeShortcutItem.SetAttribute("CommandName", "我的收藏");
                         xeShortcutItem.SetAttribute("CommandId", "CustomCtrl_%CustomCtrl_%毕马汇族助手%毕马汇BIM构件库%我的收藏");
                         xeShortcutItem.SetAttribute("Shortcuts", "QW");
-                        xeShortcutItem.SetAttribute("Paths", "毕马汇族助手&gt;毕马汇BIM构件库");
+                        xeShortcutItem.SetAttribute("Paths", "毕马汇族助手>毕马汇BIM构件库");
                         #endregion
                         #region 云信息快捷键
                         XmlElement xeShortcutItemE = xmldoc.CreateElement("ShortcutItem");
                         xeShortcutItemE.SetAttribute("CommandName", "云信息");
                         xeShortcutItemE.SetAttribute("CommandId", "CustomCtrl_%CustomCtrl_%毕马汇族助手%毕马汇BIM构件库%云信息");
                         xeShortcutItemE.SetAttribute("Shortcuts", "QE");
-                        xeShortcutItemE.SetAttribute("Paths", "毕马汇族助手&gt;毕马汇BIM构件库");
+                        xeShortcutItemE.SetAttribute("Paths", "毕马汇族助手>毕马汇BIM构件库");
                         #endregion
 
                         // New entries go at the end of the root element, after the user's existing
@@ -282,21 +282,21 @@ namespace CopyFile
                         xeMindtoyChildOne.SetAttribute("CommandName", "云族库");
                         xeMindtoyChildOne.SetAttribute("CommandId", "CustomCtrl_%CustomCtrl_%毕马汇族助手%毕马汇BIM构件库%云族库");
                         xeMindtoyChildOne.SetAttribute("Shortcuts", "QQ");
-                        xeMindtoyChildOne.SetAttribute("Paths", "毕马汇族助手&gt;毕马汇BIM构件库");
+                        xeMindtoyChildOne.SetAttribute("Paths", "毕马汇族助手>毕马汇BIM构件库");
                         #endregion
                         #region 我的收藏快捷键
                         XmlElement xeShortcutItem = xmldoc.CreateElement("ShortcutItem");
                         xeShortcutItem.SetAttribute("CommandName", "我的收藏");
                         xeShortcutItem.SetAttribute("CommandId", "CustomCtrl_%CustomCtrl_%毕马汇族助手%毕马汇BIM构件库%我的收藏");
                         xeShortcutItem.SetAttribute("Shortcuts", "QW");
-                        xeShortcutItem.SetAttribute("Paths", "毕马汇族助手&gt;毕马汇BIM构件库");
+                        xeShortcutItem.SetAttribute("Paths", "毕马汇族助手>毕马汇BIM构件库");
                         #endregion
                         #region 云信息快捷键
                         XmlElement xeShortcutItemE = xmldoc.CreateElement("ShortcutItem");
                         xeShortcutItemE.SetAttribute("CommandName", "云信息");
                         xeShortcutItemE.SetAttribute("CommandId", "CustomCtrl_%CustomCtrl_%毕马汇族助手%毕马汇BIM构件库%云信息");
                         xeShortcutItemE.SetAttribute("Shortcuts", "QE");
-                        xeShortcutItemE.SetAttribute("Paths", "毕马汇族助手&gt;毕马汇BIM构件库");
+                        xeShortcutItemE.SetAttribute("Paths", "毕马汇族助手>毕马汇BIM构件库");
                         #endregion
 
                         xmldoc.DocumentElement.AppendChild(xeMindtoyChildOne);
@@ -369,21 +369,21 @@ namespace CopyFile
                         xeMindtoyChildOne.SetAttribute("CommandName", "云族库");
                         xeMindtoyChildOne.SetAttribute("CommandId", "CustomCtrl_%CustomCtrl_%毕马汇族助手%毕马汇BIM构件库%云族库");
                         xeMindtoyChildOne.SetAttribute("Shortcuts", "QQ");
-                        xeMindtoyChildOne.SetAttribute("Paths", "毕马汇族助手&gt;毕马汇BIM构件库");
+                        xeMindtoyChildOne.SetAttribute("Paths", "毕马汇族助手>毕马汇BIM构件库");
                         #endregion
                         #region 我的收藏快捷键
                         XmlElement xeShortcutItem = xmldoc.CreateElement("ShortcutItem");
                         xeShortcutItem.SetAttribute("CommandName", "我的收藏");
                         xeShortcutItem.SetAttribute("CommandId", "CustomCtrl_%CustomCtrl_%毕马汇族助手%毕马汇BIM构件库%我的收藏");
                         xeShortcutItem.SetAttribute("Shortcuts", "QW");
-                        xeShortcutItem.SetAttribute("Paths", "毕马汇族助手&gt;毕马汇BIM构件库");
+                        xeShortcutItem.SetAttribute("Paths", "毕马汇族助手>毕马汇BIM构件库");
                         #endregion
                         #region 云信息快捷键
                         XmlElement xeShortcutItemE = xmldoc.CreateElement("ShortcutItem");
                         xeShortcutItemE.SetAttribute("CommandName", "云信息");
                         xeShortcutItemE.SetAttribute("CommandId", "CustomCtrl_%CustomCtrl_%毕马汇族助手%毕马汇BIM构件库%云信息");
                         xeShortcutItemE.SetAttribute("Shortcuts", "QE");
-                        xeShortcutItemE.SetAttribute("Paths", "毕马汇族助手&gt;毕马汇BIM构件库");
+                        xeShortcutItemE.SetAttribute("Paths", "毕马汇族助手>毕马汇BIM构件库");
                         #endregion
 
                         xmldoc.DocumentElement.AppendChild(xeMindtoyChildOne);
@@ -453,21 +453,21 @@ namespace CopyFile
                         xeMindtoyChildOne.SetAttribute("CommandName", "云族库");
                         xeMindtoyChildOne.SetAttribute("CommandId", "CustomCtrl_%CustomCtrl_%毕马汇族助手%毕马汇BIM构件库%云族库");
                         xeMindtoyChildOne.SetAttribute("Shortcuts", "QQ");
-                        xeMindtoyChildOne.SetAttribute("Paths", "毕马汇族助手&gt;毕马汇BIM构件库");
+                        xeMindtoyChildOne.SetAttribute("Paths", "毕马汇族助手>毕马汇BIM构件库");
                         #endregion
                         #region 我的收藏快捷键
                         XmlElement xeShortcutItem = xmldoc.CreateElement("ShortcutItem");
                         xeShortcutItem.SetAttribute("CommandName", "我的收藏");
                         xeShortcutItem.SetAttribute("CommandId", "CustomCtrl_%CustomCtrl_%毕马汇族助手%毕马汇BIM构件库%我的收藏");
                         xeShortcutItem.SetAttribute("Shortcuts", "QW");
-                        xeShortcutItem.SetAttribute("Paths", "毕马汇族助手&gt;毕马汇BIM构件库");
+                        xeShortcutItem.SetAttribute("Paths", "毕马汇族助手>毕马汇BIM构件库");
                         #endregion
                         #region 云信息快捷键
                         XmlElement xeShortcutItemE = xmldoc.CreateElement("ShortcutItem");
                         xeShortcutItemE.SetAttribute("CommandName", "云信息");
                         xeShortcutItemE.SetAttribute("CommandId", "CustomCtrl_%CustomCtrl_%毕马汇族助手%毕马汇BIM构件库%云信息");
                         xeShortcutItemE.SetAttribute("Shortcuts", "QE");
-                        xeShortcutItemE.SetAttribute("Paths", "毕马汇族助手&gt;毕马汇BIM构件库");
+                        xeShortcutItemE.SetAttribute("Paths", "毕马汇族助手>毕马汇BIM构件库");
                         #endregion
 
                         // All three are appended to the same root element, which is the Shortcuts

@@ -8,23 +8,31 @@ namespace CopyFile.Tests
     public class ShortcutTests
     {
         [Fact]
-        public void AnExistingFileGetsTheThreeShortcutsAfterTheUsersOwnOnce()
+        public void AnExistingFileInEachVersionGetsTheThreeShortcutsAfterTheUsersOwnOnce()
         {
             using var install = new Install();
-            string file = install.Shortcuts("2014");
-            Directory.CreateDirectory(Path.GetDirectoryName(file)!);
-            File.WriteAllText(file, "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<Shortcuts>\n  <ShortcutItem CommandName=\"Wall\" CommandId=\"Wall\" Shortcuts=\"WA\" />\n</Shortcuts>\n");
+            string[] versions = { "2014", "2015", "2016", "2017" };
+            foreach (string version in versions)
+            {
+                string file = install.Shortcuts(version);
+                Directory.CreateDirectory(Path.GetDirectoryName(file)!);
+                File.WriteAllText(file, "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<Shortcuts>\n  <ShortcutItem CommandName=\"Wall\" CommandId=\"Wall\" Shortcuts=\"WA\" />\n</Shortcuts>\n");
+            }
 
             install.Run();
 
-            XElement[] items = XDocument.Load(file).Root!.Elements().ToArray();
-            Assert.Equal(new[] { "Wall", "云族库", "我的收藏", "云信息" }, items.Select(item => (string)item.Attribute("CommandName")!));
-            Assert.Equal(new[] { "WA", "QQ", "QW", "QE" }, items.Select(item => (string)item.Attribute("Shortcuts")!));
-            byte[] afterFirstRun = File.ReadAllBytes(file);
+            foreach (string version in versions)
+            {
+                XElement[] items = XDocument.Load(install.Shortcuts(version)).Root!.Elements().ToArray();
+                Assert.Equal(new[] { "Wall", "云族库", "我的收藏", "云信息" }, items.Select(item => (string)item.Attribute("CommandName")!));
+                Assert.Equal(new[] { "WA", "QQ", "QW", "QE" }, items.Select(item => (string)item.Attribute("Shortcuts")!));
+                Assert.All(items.Skip(1), item => Assert.Equal("毕马汇族助手>毕马汇BIM构件库", (string)item.Attribute("Paths")!));
+            }
+            byte[] afterFirstRun = File.ReadAllBytes(install.Shortcuts("2014"));
 
             install.Run();
 
-            Assert.Equal(afterFirstRun, File.ReadAllBytes(file));
+            Assert.Equal(afterFirstRun, File.ReadAllBytes(install.Shortcuts("2014")));
         }
 
         [Fact]
