@@ -49,9 +49,8 @@ namespace CopyFile
                 RevitAddInManifest _manifest = AddInManifestUtility.GetRevitAddInManifest(_textSourceAdd);//ElbeTor  addin
 
 
-                foreach (RevitAddInCommand itemName in _manifest.AddInCommands)
+                foreach (RevitAddInCommand item in _manifest.AddInCommands)
                 {
-                    RevitAddInCommand item = itemName as RevitAddInCommand;
                     // Each command entry is pointed at the library in the same folder as this
                     // tool, whatever path the manifest held before, so the manifest follows the
                     // tool wherever it was installed.
@@ -99,9 +98,8 @@ namespace CopyFile
                 RevitAddInManifest _manifest_2014 = AddInManifestUtility.GetRevitAddInManifest(_textSourceAdd_2014);//ElbeTor  addin
 
 
-                foreach (RevitAddInCommand itemName in _manifest_2014.AddInCommands)
+                foreach (RevitAddInCommand item in _manifest_2014.AddInCommands)
                 {
-                    RevitAddInCommand item = itemName as RevitAddInCommand;
                     item.Assembly = dir + "\\LoadCanInsertedFamily_2014.dll";
                 }
 
