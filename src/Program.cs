@@ -180,14 +180,14 @@ namespace CopyFile
                     {
                         //快捷键插入子节点到upgrade
                         #region 云族库快捷键
-                        XmlElement xeMindtoyChildOne = xmldoc.CreateElement("ShortcutItem");
-                        xeMindtoyChildOne.SetAttribute("CommandName", "云族库");
-                        xeMindtoyChildOne.SetAttribute("CommandId", "CustomCtrl_%CustomCtrl_%毕马汇族助手%毕马汇BIM构件库%云族库");
+                        XmlElement xeShortcutItemQ = xmldoc.CreateElement("ShortcutItem");
+                        xeShortcutItemQ.SetAttribute("CommandName", "云族库");
+                        xeShortcutItemQ.SetAttribute("CommandId", "CustomCtrl_%CustomCtrl_%毕马汇族助手%毕马汇BIM构件库%云族库");
                         // The three entries get the key sequences QQ, QW and QE in turn; each
                         // command name appears both in CommandName and as the last segment of its
                         // CommandId.
-                        xeMindtoyChildOne.SetAttribute("Shortcuts", "QQ");
-                        xeMindtoyChildOne.SetAttribute("Paths", "毕马汇族助手>毕马汇BIM构件库");
+                        xeShortcutItemQ.SetAttribute("Shortcuts", "QQ");
+                        xeShortcutItemQ.SetAttribute("Paths", "毕马汇族助手>毕马汇BIM构件库");
                         #endregion
                         #region 我的收藏快捷键
                         XmlElement xeShortcutItem = xmldoc.CreateElement("ShortcutItem");
@@ -206,7 +206,7 @@ namespace CopyFile
 
                         // New entries go at the end of the root element, after the user's existing
                         // shortcuts, in the order QQ, QW, QE.
-                        xmldoc.DocumentElement.AppendChild(xeMindtoyChildOne);
+                        xmldoc.DocumentElement.AppendChild(xeShortcutItemQ);
                         xmldoc.DocumentElement.AppendChild(xeShortcutItem);
                         xmldoc.DocumentElement.AppendChild(xeShortcutItemE);
                         // Saving to the same path overwrites the user's file; nothing is written
@@ -276,11 +276,11 @@ namespace CopyFile
                     {
                         //快捷键插入子节点到upgrade
                         #region 云族库快捷键
-                        XmlElement xeMindtoyChildOne = xmldoc.CreateElement("ShortcutItem");
-                        xeMindtoyChildOne.SetAttribute("CommandName", "云族库");
-                        xeMindtoyChildOne.SetAttribute("CommandId", "CustomCtrl_%CustomCtrl_%毕马汇族助手%毕马汇BIM构件库%云族库");
-                        xeMindtoyChildOne.SetAttribute("Shortcuts", "QQ");
-                        xeMindtoyChildOne.SetAttribute("Paths", "毕马汇族助手>毕马汇BIM构件库");
+                        XmlElement xeShortcutItemQ = xmldoc.CreateElement("ShortcutItem");
+                        xeShortcutItemQ.SetAttribute("CommandName", "云族库");
+                        xeShortcutItemQ.SetAttribute("CommandId", "CustomCtrl_%CustomCtrl_%毕马汇族助手%毕马汇BIM构件库%云族库");
+                        xeShortcutItemQ.SetAttribute("Shortcuts", "QQ");
+                        xeShortcutItemQ.SetAttribute("Paths", "毕马汇族助手>毕马汇BIM构件库");
                         #endregion
                         #region 我的收藏快捷键
                         XmlElement xeShortcutItem = xmldoc.CreateElement("ShortcutItem");
@@ -297,7 +297,7 @@ namespace CopyFile
                         xeShortcutItemE.SetAttribute("Paths", "毕马汇族助手>毕马汇BIM构件库");
                         #endregion
 
-                        xmldoc.DocumentElement.AppendChild(xeMindtoyChildOne);
+                        xmldoc.DocumentElement.AppendChild(xeShortcutItemQ);
                         xmldoc.DocumentElement.AppendChild(xeShortcutItem);
                         xmldoc.DocumentElement.AppendChild(xeShortcutItemE);
                         xmldoc.Save(_textSource);
@@ -363,11 +363,11 @@ namespace CopyFile
                     {
                         //快捷键插入子节点到upgrade
                         #region 云族库快捷键
-                        XmlElement xeMindtoyChildOne = xmldoc.CreateElement("ShortcutItem");
-                        xeMindtoyChildOne.SetAttribute("CommandName", "云族库");
-                        xeMindtoyChildOne.SetAttribute("CommandId", "CustomCtrl_%CustomCtrl_%毕马汇族助手%毕马汇BIM构件库%云族库");
-                        xeMindtoyChildOne.SetAttribute("Shortcuts", "QQ");
-                        xeMindtoyChildOne.SetAttribute("Paths", "毕马汇族助手>毕马汇BIM构件库");
+                        XmlElement xeShortcutItemQ = xmldoc.CreateElement("ShortcutItem");
+                        xeShortcutItemQ.SetAttribute("CommandName", "云族库");
+                        xeShortcutItemQ.SetAttribute("CommandId", "CustomCtrl_%CustomCtrl_%毕马汇族助手%毕马汇BIM构件库%云族库");
+                        xeShortcutItemQ.SetAttribute("Shortcuts", "QQ");
+                        xeShortcutItemQ.SetAttribute("Paths", "毕马汇族助手>毕马汇BIM构件库");
                         #endregion
                         #region 我的收藏快捷键
                         XmlElement xeShortcutItem = xmldoc.CreateElement("ShortcutItem");
@@ -384,7 +384,7 @@ namespace CopyFile
                         xeShortcutItemE.SetAttribute("Paths", "毕马汇族助手>毕马汇BIM构件库");
                         #endregion
 
-                        xmldoc.DocumentElement.AppendChild(xeMindtoyChildOne);
+                        xmldoc.DocumentElement.AppendChild(xeShortcutItemQ);
                         xmldoc.DocumentElement.AppendChild(xeShortcutItem);
                         xmldoc.DocumentElement.AppendChild(xeShortcutItemE);
                         // The file is rewritten only in this branch; the user's file is left
@@ -447,11 +447,11 @@ namespace CopyFile
                     {
                         //快捷键插入子节点到upgrade
                         #region 云族库快捷键
-                        XmlElement xeMindtoyChildOne = xmldoc.CreateElement("ShortcutItem");
-                        xeMindtoyChildOne.SetAttribute("CommandName", "云族库");
-                        xeMindtoyChildOne.SetAttribute("CommandId", "CustomCtrl_%CustomCtrl_%毕马汇族助手%毕马汇BIM构件库%云族库");
-                        xeMindtoyChildOne.SetAttribute("Shortcuts", "QQ");
-                        xeMindtoyChildOne.SetAttribute("Paths", "毕马汇族助手>毕马汇BIM构件库");
+                        XmlElement xeShortcutItemQ = xmldoc.CreateElement("ShortcutItem");
+                        xeShortcutItemQ.SetAttribute("CommandName", "云族库");
+                        xeShortcutItemQ.SetAttribute("CommandId", "CustomCtrl_%CustomCtrl_%毕马汇族助手%毕马汇BIM构件库%云族库");
+                        xeShortcutItemQ.SetAttribute("Shortcuts", "QQ");
+                        xeShortcutItemQ.SetAttribute("Paths", "毕马汇族助手>毕马汇BIM构件库");
                         #endregion
                         #region 我的收藏快捷键
                         XmlElement xeShortcutItem = xmldoc.CreateElement("ShortcutItem");
@@ -470,7 +470,7 @@ namespace CopyFile
 
                         // All three are appended to the same root element, which is the Shortcuts
                         // node selected above when the root carries that name.
-                        xmldoc.DocumentElement.AppendChild(xeMindtoyChildOne);
+                        xmldoc.DocumentElement.AppendChild(xeShortcutItemQ);
                         xmldoc.DocumentElement.AppendChild(xeShortcutItem);
                         xmldoc.DocumentElement.AppendChild(xeShortcutItemE);
                         xmldoc.Save(_textSource);
