@@ -49,19 +49,19 @@ namespace CopyFile
                 RevitAddInManifest _manifest = AddInManifestUtility.GetRevitAddInManifest(_textSourceAdd);//ElbeTor  addin
 
 
-                foreach (RevitAddInCommand item in _manifest.AddInCommands)
+                foreach (RevitAddInCommand command in _manifest.AddInCommands)
                 {
                     // Each command entry is pointed at the library in the same folder as this
                     // tool, whatever path the manifest held before, so the manifest follows the
                     // tool wherever it was installed.
-                    item.Assembly = dir + "\\LoadCanInsertedFamily.dll";
+                    command.Assembly = dir + "\\LoadCanInsertedFamily.dll";
                 }
 
-                foreach (RevitAddInApplication item2 in _manifest.AddInApplications)
+                foreach (RevitAddInApplication application in _manifest.AddInApplications)
                 {
                     // Application entries get the same absolute path, so every command and
                     // application in this manifest loads the same library.
-                    item2.Assembly= dir + "\\LoadCanInsertedFamily.dll";
+                    application.Assembly= dir + "\\LoadCanInsertedFamily.dll";
                 }
                  
                 // Writes the edited entries back to the manifest file in the program folder; this
@@ -98,14 +98,14 @@ namespace CopyFile
                 RevitAddInManifest _manifest_2014 = AddInManifestUtility.GetRevitAddInManifest(_textSourceAdd_2014);//ElbeTor  addin
 
 
-                foreach (RevitAddInCommand item in _manifest_2014.AddInCommands)
+                foreach (RevitAddInCommand command in _manifest_2014.AddInCommands)
                 {
-                    item.Assembly = dir + "\\LoadCanInsertedFamily_2014.dll";
+                    command.Assembly = dir + "\\LoadCanInsertedFamily_2014.dll";
                 }
 
-                foreach (RevitAddInApplication item2 in _manifest_2014.AddInApplications)
+                foreach (RevitAddInApplication application in _manifest_2014.AddInApplications)
                 {
-                    item2.Assembly = dir + "\\LoadCanInsertedFamily_2014.dll";
+                    application.Assembly = dir + "\\LoadCanInsertedFamily_2014.dll";
                 }
 
                 _manifest_2014.Save();
