@@ -492,14 +492,14 @@ namespace CopyFile
         }
 
         //快捷键方法
-        public XmlElement addxmlchild(XmlDocument xroot, XmlNode XEparent, string rootNmae)
+        public XmlElement addxmlchild(XmlDocument xroot, XmlNode XEparent, string id)
         {
             // Creates an element with an ID attribute set to the given string, appends it as the
             // last child of XEparent and returns it for further edits; xroot must be the document
             // that owns XEparent, because AppendChild throws for a node created by a different
             // document.
             XmlElement xeOne = xroot.CreateElement("笔记");
-            xeOne.SetAttribute("ID", rootNmae);
+            xeOne.SetAttribute("ID", id);
             XEparent.AppendChild(xeOne);    //向keyboardShortcuts节点添加一个子节点
             return xeOne;
         }
